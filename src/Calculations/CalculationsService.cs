@@ -3,10 +3,7 @@ using MivoRix.Web.BusinessLogic.Calculations.DTOs;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using MivoRix.Web.BusinessLogic.Services.Interfaces;
 using IxteLix.Web.Common.Enums;
-using MivoRix.Web.BusinessLogic.DTO;
-using MivoRix.Web.BusinessLogic.Calculations.DTO;
 
 namespace MivoRix.Web.BusinessLogic.Calculations
 {

@@ -30,9 +30,9 @@ namespace MivoRix.Web.BusinessLogic
         private readonly List<string> chargersStatuses = new List<string>
         {
             "Unknown",
-            "Partly Operational(Mixed)",
+            "Partly Operational (Mixed)",
             "Operational",
-            "Currently Available(Automated Status)"
+            "Currently Available (Automated Status)"
         };
 
         public List<ChargersApi> GetChargerStations()

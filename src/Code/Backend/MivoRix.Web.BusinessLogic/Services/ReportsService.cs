@@ -378,10 +378,10 @@ namespace MivoRix.Web.BusinessLogic.Services
                     .ToList();
             var currentQuarterTextValue = ReadCurrentQuarter();
             var quarterlyAndYearlyData = _calculationsService.CalculateQuarterlySalesRegistrationsAndYearlyVehiclesOwnershipAndCapabilities(
-                year: currentQuarterTextValue.Item1,
-                quarter: currentQuarterTextValue.Item2,
-                vehiclesDto: vehicles,
-                chargerApiss: chargerApiss,
+                quarterYear: currentQuarterTextValue.Item1,
+                quarterIndex: currentQuarterTextValue.Item2,
+                vehicles: vehicles,
+                chargerBays: chargerApiss,
                 regions: _repository.SetNoTracking<Region>().ToList()
             );
             dashboard.QuarterlySales = quarterlyAndYearlyData.QuarterlySales;
@@ -477,14 +477,14 @@ namespace MivoRix.Web.BusinessLogic.Services
         private ElectricVehiclesNumbersDTO ReadElectricVehiclesNumbers(VehiclesDTO vehicles, DriveTimeDistrictsDTO driveTimeDistricts, CarNumbersDTO carNumbers, DriveTimeSegmentIdsEnum? segment = null)
         {
             var districtIds = driveTimeDistricts.GetDistrictIds(segment);
-            var parcentOfCarsToCount = (decimal)carNumbers.GetTotal(segment) / carNumbers.GetTotal();
+            var parcentOfCarsToCount = (decimal)carNumbers.GetTotal(segment) / carNumbers.GetTotal(null);
             var electricVehiclesNumbers = new ElectricVehiclesNumbersDTO(
                   vehicles.Private,
-                  districtIds: districtIds
+                  distictIds: districtIds
             );
             electricVehiclesNumbers.Unite(new ElectricVehiclesNumbersDTO(
                 vehicles.Fleet,
-                percent: parcentOfCarsToCount
+                coefficient: parcentOfCarsToCount
             ));
 
             return electricVehiclesNumbers;

@@ -3,7 +3,7 @@ using System;
 
 namespace MivoRix.Web.BusinessLogic.Calculations
 {
-    public class ChargerBarDTO
+    public class MapChargerDTO
     {
         [JsonProperty("x")]
         public decimal Lat { get; private set; }

@@ -1,0 +1,10 @@
+using System.Collections.Generic;
+
+namespace IxteLix.Web.Common
+{
+    public class ChargersDTO
+    {
+        public List<ChargerDTO> Chargers { get; set; }
+        public List<ChargerConnectionDTO> Connections { get; set; }
+    }
+}

@@ -1,0 +1,8 @@
+namespace IxteLix.Web.Data
+{
+    public class SegmentMinuteItem
+    {
+        public int Id { get; set; }
+        public int Minutes { get; set; }
+    }
+}
