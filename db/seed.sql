@@ -77,7 +77,7 @@ INSERT INTO "BaysWeight" ("NumberOfBaysIntervalStart", "NumberOfBaysIntervalEnd"
 
 -- National car fleet: all cars and EVs by year, EVs following an S-curve.
 INSERT INTO "EVMarketProjection" ("Year", "AnnualEVsSales", "TotalEVsRegistered", "TotalCarsRegistered")
-SELECT y, (ev - lag(ev, 1, ev / 2) OVER (ORDER BY y))::integer, ev::integer, cars::integer
+SELECT y, (ev - lag(ev, 1, ev * 0.7) OVER (ORDER BY y))::integer, ev::integer, cars::integer
 FROM (SELECT y, 31000000 + (y - 2015) * 200000 AS cars,
              round((31000000 + (y - 2015) * 200000) / (1 + exp(-(y - 2032) / 3.0))) AS ev
       FROM generate_series(2015, 2045) y) p;
@@ -167,7 +167,7 @@ INSERT INTO "AspNetUser" ("Id", "Email", "IsActive", "CompanyId") VALUES
 INSERT INTO "ImportStatu" ("ParamName", "UserId", "Timestamp") VALUES ('ChargersData', 'user-admin', '2026-12-01 08:00');
 
 INSERT INTO "Site" ("Id", "SiteId", "SiteName", "Address", "PostalCodeId", "DriveTime", "NumParkingSpaces", "ParkingOccupacy", "ChargingBays", "AssetId", "AssetTypeId")
-SELECT 1, 1001, 'Slough Superstore', 'Bath Road, Slough', "Id", 60, 400, 75, 4, 1, 9 FROM "PostalCode" WHERE "Code" = 'SL1 1AA';
+SELECT 1, 1001, 'Slough Retail Park', 'Bath Road, Slough', "Id", 60, 400, 75, 4, 1, 4 FROM "PostalCode" WHERE "Code" = 'SL1 1AA';
 
 -- Its drive-time districts, as the TravelTime stand-in puts them (each segment holds the nearer ones too).
 INSERT INTO "SiteDriveTimeDistrict" ("SiteId", "SegmentMinuteId", "DistrictId")
