@@ -15,6 +15,8 @@ namespace MivoRix.Web.BusinessLogic.Tests
 
         public DatabaseFixture()
         {
+            // As IxteLixContext does, before this fixture is the first to use Npgsql.
+            AppContext.SetSwitch("Npgsql.EnableLegacyTimestampBehavior", true);
             var builder = new NpgsqlConnectionStringBuilder(ConfigurationManager.ConnectionStrings["IxteLix"].ConnectionString);
             builder.Database = "postgres";
             _adminConnectionString = builder.ConnectionString;
