@@ -3,6 +3,5 @@ namespace IxteLix.Web.Data
     public class SegmentMinuteItem
     {
         public int Id { get; set; }
-        public int Minutes { get; set; }
     }
 }
