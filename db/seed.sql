@@ -101,7 +101,10 @@ INSERT INTO "PostalDistrict" ("Id", "District", "RegionId", "PassengerCars") VAL
 INSERT INTO "PostalCode" ("Code", "Lat", "Long") VALUES
  ('SL1 1AA', 51.5105, -0.5950), ('SL1 2BB', 51.5120, -0.6010), ('SL2 1AA', 51.5330, -0.6000), ('SL3 1AA', 51.4990, -0.5480),
  ('SL4 1AA', 51.4810, -0.6100), ('SL6 1AA', 51.5300, -0.7600), ('HP1 1AA', 51.7500, -0.4800), ('RG1 1AA', 51.4550, -0.9700),
- ('W1 1AA', 51.5150, -0.1420), ('EC1 1AA', 51.5230, -0.1000), ('M1 1AA', 53.4800, -2.2400), ('SL1 9ZZ', NULL, NULL);
+ ('W1 1AA', 51.5150, -0.1420), ('EC1 1AA', 51.5230, -0.1000), ('M1 1AA', 53.4800, -2.2400), ('SL1 9ZZ', NULL, NULL),
+ ('SL2 2BB', 51.5360, -0.6040), ('SL3 2BB', 51.5010, -0.5430), ('SL4 2BB', 51.4830, -0.6150), ('SL6 2BB', 51.5250, -0.7700),
+ ('HP1 2BB', 51.7530, -0.4780), ('RG1 2BB', 51.4580, -0.9650), ('W1 2BB', 51.5170, -0.1460), ('EC1 2BB', 51.5250, -0.0950),
+ ('M1 2BB', 53.4830, -2.2350), ('OX1 1AA', 51.7520, -1.2577);
 
 INSERT INTO "SocioHousehold" ("DistrictId", "Detached", "SemiDetached", "Terraced", "FlatPurposeBuilt", "FlatConversion", "FlatWithinCommercialBuilding", "CaravanOrTemporary", "AllProperties")
 SELECT d, 1000 + d * 100, 2000 + d * 50, 3000 - d * 100, 1500 + d * 120, 400, 150, 20,

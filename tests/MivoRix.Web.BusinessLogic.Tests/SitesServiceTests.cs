@@ -42,10 +42,10 @@ namespace MivoRix.Web.BusinessLogic.Tests
                          new object[] { edited.SiteId, edited.SiteName, edited.NumParkingSpaces, edited.ParkingOccupacy, edited.ChargingBays, edited.AssetType.ClassWithDetail, edited.PostalCode.Code });
             Assert.Equal(near, Segments(id)[0]);
 
-            _service.EditSite(id, 2003, "Windsor Office Park II", "Oxford Street, London", "W1 1AA", 60, 250, 60m, 3, 1, 13);
-            var london = Segments(id);
-            Assert.Equal(new[] { "EC1", "W1" }, london[0]);
-            Assert.Equal(new[] { "EC1", "HP1", "SL1", "SL2", "SL3", "SL4", "W1" }, london[3]);
+            // RG1 is reached through its other postcode, the site's own giving a travel time of 0.
+            _service.EditSite(id, 2003, "Windsor Office Park II", "Oxford Road, Reading", "RG1 1AA", 60, 250, 60m, 3, 1, 13);
+            Assert.Equal(new[] { new[] { "RG1" }, new[] { "RG1", "SL6" }, new[] { "RG1", "SL1", "SL2", "SL3", "SL4", "SL6" },
+                                 new[] { "RG1", "SL1", "SL2", "SL3", "SL4", "SL6" } }, Segments(id));
 
             var sites = _service.GetSites("Asset");
             Assert.Equal(new[] { "Slough Retail Park", "Windsor Office Park II" }, sites.Select(site => site.SiteName).OrderBy(name => name));
