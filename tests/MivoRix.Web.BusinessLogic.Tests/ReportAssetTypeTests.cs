@@ -4,7 +4,7 @@ using Xunit;
 
 namespace MivoRix.Web.BusinessLogic.Tests
 {
-    // The share of rapid chargers in the recommendation follows the site's asset type.
+    // The share of rapid chargers in the recommendation, and the overview's words, follow the site's asset type.
     public class ReportAssetTypeTests : IClassFixture<DatabaseFixture>
     {
         private readonly DatabaseFixture _database;
@@ -14,7 +14,7 @@ namespace MivoRix.Web.BusinessLogic.Tests
             _database = database;
         }
 
-        private Tuple<int, int, int> Recommend(int assetTypeId, int parkingSpaces)
+        private Tuple<int, int, int, string> Recommend(int assetTypeId, int parkingSpaces)
         {
             _database.Execute($"UPDATE \"Site\" SET \"AssetTypeId\" = {assetTypeId}, \"NumParkingSpaces\" = {parkingSpaces} WHERE \"Id\" = 1");
             var report = ReportsServiceTests.NewReportsService(_database).BuildReport(1);
@@ -22,7 +22,7 @@ namespace MivoRix.Web.BusinessLogic.Tests
             var rapid = int.Parse(report.RecommendedSpeedRapidChargers.Split(' ')[0]);
             var fast = int.Parse(report.RecommendedSpeedFastChargers.Split(' ')[0]);
             Assert.Equal(bays, rapid + fast);
-            return Tuple.Create(bays, rapid, fast);
+            return Tuple.Create(bays, rapid, fast, report.Overview);
         }
 
         [Fact]
@@ -32,9 +32,12 @@ namespace MivoRix.Web.BusinessLogic.Tests
             Assert.InRange(few.Item1, 1, 4);
             Assert.Equal(0, few.Item2);
 
-            var many = Recommend(1, 400);
-            Assert.InRange(many.Item1, 5, 1000);
-            Assert.Equal((int)Math.Ceiling(many.Item1 / 8m), many.Item2);
+            foreach (var assetTypeId in new[] { 1, 3 })
+            {
+                var many = Recommend(assetTypeId, 400);
+                Assert.InRange(many.Item1, 5, 1000);
+                Assert.Equal((int)Math.Ceiling(many.Item1 / 8m), many.Item2);
+            }
         }
 
         [Fact]
@@ -43,6 +46,7 @@ namespace MivoRix.Web.BusinessLogic.Tests
             var few = Recommend(9, 20);
             Assert.InRange(few.Item1, 1, 3);
             Assert.Equal(few.Item1, few.Item2);
+            Assert.Equal("Slough Retail Park is a supermarket located in Bath Road, Slough. It has 20 parking spaces and 4 charging bays today.", few.Item4);
 
             var some = Recommend(9, 100);
             Assert.InRange(some.Item1, 4, 30);

@@ -252,7 +252,7 @@ namespace MivoRix.Web.BusinessLogic.Services
                     assetTypeIntro = "major shopping centre located in the centre of";
                     break;
                 case "RETAIL (Supermarket)":
-                    assetTypeIntro = "is a supermarket located in";
+                    assetTypeIntro = "supermarket located in";
                     break;
                 case "INDUSTRIAL (Logistics with high office content)":
                     assetTypeIntro = "industrial logistics building located in";
@@ -308,7 +308,7 @@ namespace MivoRix.Web.BusinessLogic.Services
                 || site.AssetType.ClassWithDetail.ToLower() == "INDUSTRIAL (Multi let industrial)".ToLower()
                 || site.AssetType.ClassWithDetail.ToLower() == "INDUSTRIAL (Logistics with low office content)".ToLower()
                 || site.AssetType.ClassWithDetail.ToLower() == "INDUSTRIAL (Logistics with high office content)".ToLower()
-                || site.AssetType.ClassWithDetail.ToLower() == "OTHER (Default value(1:1))".ToLower())
+                || site.AssetType.ClassWithDetail.ToLower() == "OTHER (Default value (1:1))".ToLower())
             {
                 if (recommendedNumberOfChargers <= 4)
                 {
