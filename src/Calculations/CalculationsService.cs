@@ -112,8 +112,8 @@ namespace MivoRix.Web.BusinessLogic.Calculations
 
             switch (market)
             {
-                case Markets.Local: return base.Divide(currentYearStatistics.Item2, previousYearStatistics.Item2) - 1;
-                default: return base.Divide(currentYearStatistics.Item1, previousYearStatistics.Item1) - 1;
+                case Markets.Local: return previousYearStatistics.Item2 == 0 ? Math.Sign(currentYearStatistics.Item2) : base.Divide(currentYearStatistics.Item2, previousYearStatistics.Item2) - 1;
+                default: return previousYearStatistics.Item1 == 0 ? Math.Sign(currentYearStatistics.Item1) : base.Divide(currentYearStatistics.Item1, previousYearStatistics.Item1) - 1;
             }
         }
 
@@ -206,8 +206,8 @@ namespace MivoRix.Web.BusinessLogic.Calculations
 
         public decimal CalculateChargerDensityScore(int totalChargersLocalMarket, int allEVsLocalMarket, int totalChargersNationalMarket, int allEVsNationalMarket)
         {
-            return 1 / base.Divide(base.Divide(totalChargersLocalMarket, allEVsLocalMarket),
-                              base.Divide(totalChargersNationalMarket, allEVsNationalMarket));
+            return base.Divide(1, base.Divide(base.Divide(totalChargersLocalMarket, allEVsLocalMarket),
+                              base.Divide(totalChargersNationalMarket, allEVsNationalMarket)));
         }
 
         #endregion 2.1. Charger density score
@@ -222,7 +222,7 @@ namespace MivoRix.Web.BusinessLogic.Calculations
 
             var result = new ChargingSpeedScore
             {
-                Score = 1 / base.Divide(chargingSpeedLAverageLocalMarket, chargingSpeedAverageNationalMarket),
+                Score = base.Divide(1, base.Divide(chargingSpeedLAverageLocalMarket, chargingSpeedAverageNationalMarket)),
                 AverageScore = base.Divide(chargingSpeedLAverageLocalMarket, chargingSpeedAverageNationalMarket) - 1
             };
             return result;
@@ -666,16 +666,16 @@ namespace MivoRix.Web.BusinessLogic.Calculations
             }
 
             // Calculate growth number
-            results.QuarterlySales[0].SalesGrowth = (base.Divide(results.QuarterlySales[0].Sales, results.QuarterlySales[1].Sales) - 1) * 100;
-            results.QuarterlySales[0].ChargingBaysGrowth = (base.Divide(results.QuarterlySales[0].ChargingBays, results.QuarterlySales[1].ChargingBays) - 1) * 100;
+            results.QuarterlySales[0].SalesGrowth = (results.QuarterlySales[1].Sales == 0 ? Math.Sign(results.QuarterlySales[0].Sales) : base.Divide(results.QuarterlySales[0].Sales, results.QuarterlySales[1].Sales) - 1) * 100;
+            results.QuarterlySales[0].ChargingBaysGrowth = (results.QuarterlySales[1].ChargingBays == 0 ? Math.Sign(results.QuarterlySales[0].ChargingBays) : base.Divide(results.QuarterlySales[0].ChargingBays, results.QuarterlySales[1].ChargingBays) - 1) * 100;
 
             foreach (var region in results.RegionalData)
             {
                 var current = results.QuarterlySales[0].RegionalData.First(record => record.RegionId == region.RegionId);
                 var previous = results.QuarterlySales[1].RegionalData.First(record => record.RegionId == region.RegionId);
 
-                region.EVRegistrationsGrowth = (base.Divide(current.EVRegistrations, previous.EVRegistrations) - 1) * 100;
-                region.ChargersGrowth = (base.Divide(current.Chargers, previous.Chargers) - 1) * 100;
+                region.EVRegistrationsGrowth = (previous.EVRegistrations == 0 ? Math.Sign(current.EVRegistrations) : base.Divide(current.EVRegistrations, previous.EVRegistrations) - 1) * 100;
+                region.ChargersGrowth = (previous.Chargers == 0 ? Math.Sign(current.Chargers) : base.Divide(current.Chargers, previous.Chargers) - 1) * 100;
             }
 
             var electricVehiclesOwnershipPreviousYear = results.YearlyElectricVehiclesOwnership[results.YearlyElectricVehiclesOwnership.Count - 2];
@@ -829,7 +829,7 @@ namespace MivoRix.Web.BusinessLogic.Calculations
                 totalFreeCount += combinedChargers.FreeUsageCostCount;
                 totalCount += combinedChargers.Total;
             }
-            return (Convert.ToDecimal(totalFreeCount) / Convert.ToDecimal(totalCount)) * 100;
+            return base.Divide(Convert.ToDecimal(totalFreeCount), Convert.ToDecimal(totalCount)) * 100;
         }
 
         private ChargerDTO CalculateChargersYearlyTotals(ChargerDTO chargers, int calculatedChargersCount, ChargersApi chargerBay, bool isFreeChargerBay, bool isUnknownChargerBay)

@@ -45,7 +45,7 @@ namespace MivoRix.Web.BusinessLogic.Tests
 
             Assert.Equal(4, numbers.TotalPureElectric);
             Assert.Equal(100m, numbers.PureElectricGrowth);
-            Assert.Equal(-100m, numbers.PluginHybridGrowth);
+            Assert.Equal(100m, numbers.PluginHybridGrowth);
         }
 
         [Fact]

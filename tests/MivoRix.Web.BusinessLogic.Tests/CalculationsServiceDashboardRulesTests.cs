@@ -67,6 +67,11 @@ namespace MivoRix.Web.BusinessLogic.Tests
             Assert.Equal(new[] { 3, 1 }, new[] { ownership2027.PrivateVehiclesCount, ownership2027.CompanyVehiclesCount });
             Assert.Equal(75m, ownership2027.ElectricVehiclesPrivateOwnershipGrowth);
             Assert.Equal(8m, result.YearlyChargingCapabilities.Last().AverageCapabilityAC);
+
+            // No chargers at all, and EVs sold only in the current quarter.
+            var empty = _service.CalculateQuarterlySalesRegistrationsAndYearlyVehiclesOwnershipAndCapabilities(2027, 1, new VehiclesDTO(vehicles.Take(2).ToList()), new List<ChargersApi>(), new List<Region> { new Region { Id = 1, Name = "Region 1" } });
+            Assert.Equal(0m, empty.Chargers[ChargerConnectionEnum.Slow].FreePercentage);
+            Assert.Equal(new[] { 100m, 0m, 100m, 0m }, new[] { empty.QuarterlySales[0].SalesGrowth, empty.QuarterlySales[0].ChargingBaysGrowth, empty.RegionalData.Single().EVRegistrationsGrowth, empty.RegionalData.Single().ChargersGrowth });
         }
 
         [Fact]

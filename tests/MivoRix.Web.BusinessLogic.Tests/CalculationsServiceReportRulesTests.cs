@@ -45,6 +45,8 @@ namespace MivoRix.Web.BusinessLogic.Tests
             Assert.Equal(2.5m / 3, growth.AverageLocalMarketGrowth, 10);
             Assert.Equal(2m / 3, growth.AverageNationalMarketGrowth, 10);
             Assert.Equal(1.25m, growth.Score, 10);
+            // A district whose first EVs came two years ago: growth from none, then none.
+            Assert.Equal(1m / 3, _service.CalculateMarketGrowthScore(new VehiclesDTO(Make.Vehicles(10, new DateTime(year - 2, 6, 1), district: 3).ToList()), new List<int> { 3 }).AverageLocalMarketGrowth, 10);
 
             var index = _service.CalculateMarketGrowthIndex(vehicles, new List<int> { 1 });
             Assert.Equal(new[] { year - 4, year - 3, year - 2, year - 1 }, index.Select(record => record.Year));
@@ -75,6 +77,9 @@ namespace MivoRix.Web.BusinessLogic.Tests
             var speed = _service.CalculateChargingSpeedScore(100m, 10, 1000m, 50);
             Assert.Equal(2m, speed.Score);
             Assert.Equal(-0.5m, speed.AverageScore);
+            // No chargers in the local market.
+            Assert.Equal(0m, _service.CalculateChargerDensityScore(0, 100, 50, 1000));
+            Assert.Equal(0m, _service.CalculateChargingSpeedScore(0m, 0, 1000m, 50).Score);
             Assert.Equal(20m, _service.CalculateChargingSpeedAverage(1000m, 50));
             Assert.Equal(new[] { 2.5m, 0.67m }, new[] { _service.CalculateNumberOfRegisteredVehiclesPerCharger(5, 2, 2, 3) }.SelectMany(index => new[] { index.InNationalMarket, index.InLocalMarket }));
         }

@@ -81,6 +81,18 @@ namespace MivoRix.Web.BusinessLogic.Tests
         }
 
         [Fact]
+        public void A_site_with_no_district_within_15_minutes_has_no_local_charging_network()
+        {
+            var id = _database.Scalar<int>("INSERT INTO \"Site\" (\"SiteId\", \"SiteName\", \"Address\", \"PostalCodeId\", \"DriveTime\", \"NumParkingSpaces\", \"ParkingOccupacy\", \"ChargingBays\", \"AssetId\", \"AssetTypeId\") " +
+                                           "SELECT 1002, 'Slough Retail Park East', \"Address\", \"PostalCodeId\", 60, 400, 75, 4, 1, 4 FROM \"Site\" WHERE \"Id\" = 1 RETURNING \"Id\"");
+            _database.Execute($"INSERT INTO \"SiteDriveTimeDistrict\" (\"SiteId\", \"SegmentMinuteId\", \"DistrictId\") SELECT {id}, \"SegmentMinuteId\", \"DistrictId\" FROM \"SiteDriveTimeDistrict\" WHERE \"SiteId\" = 1 AND \"SegmentMinuteId\" > 1");
+
+            var report = _service.BuildReport(id);
+
+            Assert.Equal(new[] { 0m, 0m, 0m }, new[] { report.SupplyOfChargingInfrastructure.Value, report.NetworkSpeed.Value, report.LocalEVChargingInfrastructure.Value });
+        }
+
+        [Fact]
         public void GetReportFixedContect_returns_the_fixed_texts()
         {
             var content = _service.GetReportFixedContect();

@@ -145,7 +145,7 @@ namespace MivoRix.Web.BusinessLogic.Services
                 .FirstOrDefault()?.Weight ?? 1.30M;
             report.IxteLixSiteStrenghtIndicator = BuildReportScore((ixtelixSiteStrenghtIndicator*baysWeight).ToPercentage(0), "EV Lab score", ranges);
             report.LocalEVPenetration = BuildReportScore(demandScore.ToPercentage(0), "Local EV market", ranges);
-            report.LocalEVChargingInfrastructure = BuildReportScore((1 / supplyScore).ToPercentage(0), "Local EV charging infrastructure", ranges);
+            report.LocalEVChargingInfrastructure = BuildReportScore(Divide(1, supplyScore).ToPercentage(0), "Local EV charging infrastructure", ranges);
             report.ExpectedEVAdoptionRate = BuildReportScore(socioEconomicScore.Score.ToPercentage(0), "Local socio-economic indicators", ranges);
 
             //Market estimated demand for EV
@@ -162,9 +162,9 @@ namespace MivoRix.Web.BusinessLogic.Services
                                                             marketGrowth.AverageNationalMarketGrowth.ToString("0.00%"));
 
             //Supply of Charging infrastructure
-            report.SupplyScore = BuildReportScore((1 / supplyScore).ToPercentage(0));
-            report.SupplyOfChargingInfrastructure = BuildReportScore((1 / chargerDensity).ToPercentage(0), "Supply of Charging Infrastructure", ranges);
-            report.NetworkSpeed = BuildReportScore((1 / chargingSpeedAverage.Score).ToPercentage(0), "Network Speed", ranges, Math.Abs(chargingSpeedAverage.AverageScore).ToString("0%"));
+            report.SupplyScore = BuildReportScore(Divide(1, supplyScore).ToPercentage(0));
+            report.SupplyOfChargingInfrastructure = BuildReportScore(Divide(1, chargerDensity).ToPercentage(0), "Supply of Charging Infrastructure", ranges);
+            report.NetworkSpeed = BuildReportScore(Divide(1, chargingSpeedAverage.Score).ToPercentage(0), "Network Speed", ranges, Math.Abs(chargingSpeedAverage.AverageScore).ToString("0%"));
             report.NetworkSpeedSlow = BuildReportScore(chargerBayBySpeedNumbers.TotalSlowInLocalMarket, null, "Slow");
             report.NetworkSpeedFast = BuildReportScore(chargerBayBySpeedNumbers.TotalFastInLocalMarket, null, "Fast");
             report.NetworkSpeedRapid = BuildReportScore(chargerBayBySpeedNumbers.TotalRapidInLocalMarket, null, "Rapid");
