@@ -22,21 +22,24 @@ namespace MivoRix.Web.BusinessLogic
 
 
         private static System.Net.Http.HttpClient _httpClient;
+        private static readonly object _httpClientLock = new object();
 
         private System.Net.Http.HttpClient GetHttpClient()
         {
-
-            if (_httpClient == null)
+            lock (_httpClientLock)
             {
-                _httpClient = new System.Net.Http.HttpClient();
-                _httpClient.BaseAddress = new Uri(Endpoint);
-                _httpClient.DefaultRequestHeaders.Accept.Clear();
-                _httpClient.DefaultRequestHeaders.Accept.Add(
-                    new System.Net.Http.Headers.MediaTypeWithQualityHeaderValue("application/json"));
+                if (_httpClient == null)
+                {
+                    _httpClient = new System.Net.Http.HttpClient();
+                    _httpClient.BaseAddress = new Uri(Endpoint);
+                    _httpClient.DefaultRequestHeaders.Accept.Clear();
+                    _httpClient.DefaultRequestHeaders.Accept.Add(
+                        new System.Net.Http.Headers.MediaTypeWithQualityHeaderValue("application/json"));
 
-                _httpClient.DefaultRequestHeaders.Host = ApiDomainHost;
-                _httpClient.DefaultRequestHeaders.Add("X-Application-Id", AppId);
-                _httpClient.DefaultRequestHeaders.Add("X-Api-Key", ApiKey);
+                    _httpClient.DefaultRequestHeaders.Host = ApiDomainHost;
+                    _httpClient.DefaultRequestHeaders.Add("X-Application-Id", AppId);
+                    _httpClient.DefaultRequestHeaders.Add("X-Api-Key", ApiKey);
+                }
             }
             return _httpClient;
         }
@@ -217,8 +220,15 @@ namespace MivoRix.Web.BusinessLogic
                     var userJsonString = responseMessage.Content.ReadAsStringAsync().Result;
                     madeRequest = JsonConvert.DeserializeObject<PostCodesInDTO>(userJsonString);
                 }
+                else
+                {
+                    throw new Exception($"The travel-time service answered {(int)responseMessage.StatusCode} {responseMessage.ReasonPhrase}.");
+                }
             }
-            catch { }
+            catch (Exception exception)
+            {
+                throw new Exception($"The drive-time districts of '{postalCode.Code}' could not be read from the travel-time service.", exception);
+            }
 
             if (madeRequest != null)
             {

@@ -1,6 +1,8 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Net.Http;
+using System.Reflection;
 using System.Text;
 using AutoMapper;
 using IxteLix.Web.Common.Enums;
@@ -63,6 +65,25 @@ namespace MivoRix.Web.BusinessLogic.Tests
             Assert.Equal("Site 'Slough Retail Park' already exists in the system.", Assert.Throws<Exception>(() => _service.AddSite(3001, "Slough Retail Park", "", "SL1 1AA", 60, 10, 50m, 0, 1, 3)).Message);
             Assert.Equal("Site with Project Ref '1001' already exists in the system.", Assert.Throws<Exception>(() => _service.AddSite(1001, "New", "", "SL1 1AA", 60, 10, 50m, 0, 1, 3)).Message);
             Assert.DoesNotContain(_service.GetSites(), site => site.SiteName == "New");
+        }
+
+        [Fact]
+        public void A_site_is_not_saved_when_the_travel_time_service_refuses_the_request()
+        {
+            // A client without the API's headers, which the service answers with 401.
+            var client = typeof(SitesService).GetField("_httpClient", BindingFlags.NonPublic | BindingFlags.Static);
+            client.SetValue(null, new HttpClient());
+            try
+            {
+                var error = Assert.Throws<Exception>(() => _service.AddSite(3002, "Refused", "", "SL1 1AA", 60, 10, 50m, 0, 1, 3));
+                Assert.Equal("The drive-time districts of 'SL1 1AA' could not be read from the travel-time service.", error.Message);
+                Assert.Equal("The travel-time service answered 401 Unauthorized.", error.InnerException.Message);
+            }
+            finally
+            {
+                client.SetValue(null, null);
+            }
+            Assert.DoesNotContain(_service.GetSites(), site => site.SiteName == "Refused");
         }
 
         [Fact]
