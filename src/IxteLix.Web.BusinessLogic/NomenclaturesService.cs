@@ -154,7 +154,10 @@ namespace MivoRix.Web.BusinessLogic
                         return JsonConvert.DeserializeObject<List<ChargersApiResponse>>(httpResponseMessage.Content.ReadAsStringAsync().Result);
                     }
                 }
-                catch { }
+                catch (Exception exception)
+                {
+                    throw new Exception("No response from Chargers API", exception);
+                }
                 throw new Exception("No response from Chargers API");
             }
         }

@@ -93,7 +93,7 @@ namespace MivoRix.Web.BusinessLogic
             try
             {
                 var link =
-                    $"{EvConstants.SiteUrl}/account/register?email={invitation.Email}&key={invitation.RegistrationKey}";
+                    $"{EvConstants.SiteUrl}/account/register?email={Uri.EscapeDataString(invitation.Email)}&key={invitation.RegistrationKey}";
 
                 var content = $@"
                 Dear User,<br/>

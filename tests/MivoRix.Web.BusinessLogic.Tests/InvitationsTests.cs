@@ -41,7 +41,7 @@ namespace MivoRix.Web.BusinessLogic.Tests
             Assert.Equal(new object[] { "Administrator", "user-admin", false, 1 }, new object[] { invitation.UserRole, invitation.InvitedByUserId, invitation.Expired, invitation.CompanyId });
             var mail = ReceivedMail(address);
             Assert.Contains("Subject: IxteLix Web Registration", mail);
-            Assert.Contains($"http://127.0.0.1:5000/account/register?email={address}&key={invitation.RegistrationKey}", mail);
+            Assert.Contains($"http://127.0.0.1:5000/account/register?email={Uri.EscapeDataString(address)}&key={invitation.RegistrationKey}", mail);
 
             var userAddress = NewAddress();
             _service.Invite("user-jane", userAddress, 2);

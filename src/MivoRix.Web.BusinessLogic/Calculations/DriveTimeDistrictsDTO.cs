@@ -87,7 +87,7 @@ namespace MivoRix.Web.BusinessLogic.Calculations
 
         public List<string> GetDistrictNames(DriveTimeSegmentIdsEnum segment)
         {
-            return Districts.Where(record => record.SegmentMinuteId == (int)segment).Select(record => record.PostalDistrict.District).ToList();
+            return Districts?.Where(record => record.SegmentMinuteId == (int)segment).Select(record => record.PostalDistrict.District).ToList() ?? new List<string>();
         }
     }
 }

@@ -151,8 +151,8 @@ namespace MivoRix.Web.BusinessLogic
                     //Page 5
                     pdfFormFields.SetField("Input Field 68", dto.Page4Title);
                     var evAdoptionScoreTitle = dto.EVAdoptionScoreSectionTitle.Split(' ');
-                    pdfFormFields.SetField("Input Field 69", evAdoptionScoreTitle.Length > 2 ? evAdoptionScoreTitle[0] + evAdoptionScoreTitle[1] : dto.EVAdoptionScoreSectionTitle);
-                    pdfFormFields.SetField("Input Field 70", (evAdoptionScoreTitle.Length > 2 ? evAdoptionScoreTitle[2] : string.Empty) + " " + FormatService.NumberToString(dto.EVAdoptionScore.Value, null) + "%");
+                    pdfFormFields.SetField("Input Field 69", evAdoptionScoreTitle.Length > 2 ? evAdoptionScoreTitle[0] + " " + evAdoptionScoreTitle[1] : dto.EVAdoptionScoreSectionTitle);
+                    pdfFormFields.SetField("Input Field 70", (evAdoptionScoreTitle.Length > 2 ? string.Join(" ", evAdoptionScoreTitle.Skip(2)) : string.Empty) + " " + FormatService.NumberToString(dto.EVAdoptionScore.Value, null) + "%");
                     pdfFormFields.SetField("Input Field 72", FormatService.NumberToString((decimal)dto.NumberOfPeople, null) + " People");
                     pdfFormFields.SetField("Input Field 73", FormatService.NumberToString((decimal)dto.NumberOfHouseholds, null) + " Households");
                     pdfFormFields.SetField("Input Field 74", dto.AverageNumberOfCarsOwnedByHouseholdSectionTitle);

@@ -13,15 +13,19 @@ namespace MivoRix.Web.BusinessLogic.Services.NewsFeed
         private static readonly string SearchId = ConfigurationManager.AppSettings["GoogleCustomSearch.ID"];
 
         private static HttpClient _httpClient;
+        private static readonly object _httpClientLock = new object();
 
         private HttpClient GetHttpClient()
         {
-            if (_httpClient == null)
+            lock (_httpClientLock)
             {
-                _httpClient = new HttpClient();
-                _httpClient.BaseAddress = new Uri(Endpoint);
-                _httpClient.DefaultRequestHeaders.Accept.Clear();
-                _httpClient.DefaultRequestHeaders.Accept.Add(new System.Net.Http.Headers.MediaTypeWithQualityHeaderValue("application/json"));
+                if (_httpClient == null)
+                {
+                    _httpClient = new HttpClient();
+                    _httpClient.BaseAddress = new Uri(Endpoint);
+                    _httpClient.DefaultRequestHeaders.Accept.Clear();
+                    _httpClient.DefaultRequestHeaders.Accept.Add(new System.Net.Http.Headers.MediaTypeWithQualityHeaderValue("application/json"));
+                }
             }
             return _httpClient;
         }
