@@ -112,8 +112,8 @@ namespace MivoRix.Web.BusinessLogic.Calculations
 
             switch (market)
             {
-                case Markets.Local: return previousYearStatistics.Item2 == 0 ? Math.Sign(currentYearStatistics.Item2) : base.Divide(currentYearStatistics.Item2, previousYearStatistics.Item2) - 1;
-                default: return previousYearStatistics.Item1 == 0 ? Math.Sign(currentYearStatistics.Item1) : base.Divide(currentYearStatistics.Item1, previousYearStatistics.Item1) - 1;
+                case Markets.Local: return base.Growth(currentYearStatistics.Item2, previousYearStatistics.Item2);
+                default: return base.Growth(currentYearStatistics.Item1, previousYearStatistics.Item1);
             }
         }
 
@@ -666,16 +666,16 @@ namespace MivoRix.Web.BusinessLogic.Calculations
             }
 
             // Calculate growth number
-            results.QuarterlySales[0].SalesGrowth = (results.QuarterlySales[1].Sales == 0 ? Math.Sign(results.QuarterlySales[0].Sales) : base.Divide(results.QuarterlySales[0].Sales, results.QuarterlySales[1].Sales) - 1) * 100;
-            results.QuarterlySales[0].ChargingBaysGrowth = (results.QuarterlySales[1].ChargingBays == 0 ? Math.Sign(results.QuarterlySales[0].ChargingBays) : base.Divide(results.QuarterlySales[0].ChargingBays, results.QuarterlySales[1].ChargingBays) - 1) * 100;
+            results.QuarterlySales[0].SalesGrowth = base.Growth(results.QuarterlySales[0].Sales, results.QuarterlySales[1].Sales) * 100;
+            results.QuarterlySales[0].ChargingBaysGrowth = base.Growth(results.QuarterlySales[0].ChargingBays, results.QuarterlySales[1].ChargingBays) * 100;
 
             foreach (var region in results.RegionalData)
             {
                 var current = results.QuarterlySales[0].RegionalData.First(record => record.RegionId == region.RegionId);
                 var previous = results.QuarterlySales[1].RegionalData.First(record => record.RegionId == region.RegionId);
 
-                region.EVRegistrationsGrowth = (previous.EVRegistrations == 0 ? Math.Sign(current.EVRegistrations) : base.Divide(current.EVRegistrations, previous.EVRegistrations) - 1) * 100;
-                region.ChargersGrowth = (previous.Chargers == 0 ? Math.Sign(current.Chargers) : base.Divide(current.Chargers, previous.Chargers) - 1) * 100;
+                region.EVRegistrationsGrowth = base.Growth(current.EVRegistrations, previous.EVRegistrations) * 100;
+                region.ChargersGrowth = base.Growth(current.Chargers, previous.Chargers) * 100;
             }
 
             var electricVehiclesOwnershipPreviousYear = results.YearlyElectricVehiclesOwnership[results.YearlyElectricVehiclesOwnership.Count - 2];

@@ -10,5 +10,15 @@ namespace MivoRix.Web.BusinessLogic.Calculations
             }
             return number/devisor;
         }
+
+        // Growth of current over previous as a fraction; from nothing it is 1 (0 when both are nothing).
+        public decimal Growth(decimal current, decimal previous)
+        {
+            if(previous == decimal.Zero)
+            {
+                return System.Math.Sign(current);
+            }
+            return current/previous - 1;
+        }
     }
 }

@@ -31,7 +31,7 @@ namespace MivoRix.Web.BusinessLogic.Calculations
                     var current = data.Count(@record => currentQuarter.StartDate <= @record.RegisterDate && @record.RegisterDate <= currentQuarter.EndDate);
                     var previous = data.Count(@record => previousQuarter.StartDate <= @record.RegisterDate && @record.RegisterDate <= previousQuarter.EndDate);
 
-                    this.PureElectricGrowth = (previous == 0 ? Math.Sign(current) : Divide(current, previous) - 1) * 100;
+                    this.PureElectricGrowth = Growth(current, previous) * 100;
                 }
             }
 
@@ -45,7 +45,7 @@ namespace MivoRix.Web.BusinessLogic.Calculations
                     var current = data.Count(@record => currentQuarter.StartDate <= @record.RegisterDate && @record.RegisterDate <= currentQuarter.EndDate);
                     var previous = data.Count(@record => previousQuarter.StartDate <= @record.RegisterDate && @record.RegisterDate <= previousQuarter.EndDate);
 
-                    this.PluginHybridGrowth = (previous == 0 ? Math.Sign(current) : Divide(current, previous) - 1) * 100;
+                    this.PluginHybridGrowth = Growth(current, previous) * 100;
                 }
             }
 
@@ -59,7 +59,7 @@ namespace MivoRix.Web.BusinessLogic.Calculations
                     var current = data.Count(@record => currentQuarter.StartDate <= @record.RegisterDate && @record.RegisterDate <= currentQuarter.EndDate);
                     var previous = data.Count(@record => previousQuarter.StartDate <= @record.RegisterDate && @record.RegisterDate <= previousQuarter.EndDate);
 
-                    this.RangeExtenderGrowth = (previous == 0 ? Math.Sign(current) : Divide(current, previous) - 1) * 100;
+                    this.RangeExtenderGrowth = Growth(current, previous) * 100;
                 }
             }
         }
