@@ -203,7 +203,7 @@ namespace MivoRix.Web.BusinessLogic
 
         private  void SetSiteDriveTimeSegments(Site site, PostalCode postalCode)
         {
-            PostCodesInDTO madeRequest = null;
+            PostCodesInDTO postalCodesResult = null;
             var httpClient = GetHttpClient();
             try
             {
@@ -217,8 +217,8 @@ namespace MivoRix.Web.BusinessLogic
                 var responseMessage = httpClient.PostAsync(Endpoint, byteContent).Result;
                 if (responseMessage.IsSuccessStatusCode)
                 {
-                    var userJsonString = responseMessage.Content.ReadAsStringAsync().Result;
-                    madeRequest = JsonConvert.DeserializeObject<PostCodesInDTO>(userJsonString);
+                    var responseJson = responseMessage.Content.ReadAsStringAsync().Result;
+                    postalCodesResult = JsonConvert.DeserializeObject<PostCodesInDTO>(responseJson);
                 }
                 else
                 {
@@ -230,9 +230,9 @@ namespace MivoRix.Web.BusinessLogic
                 throw new Exception($"The drive-time districts of '{postalCode.Code}' could not be read from the travel-time service.", exception);
             }
 
-            if (madeRequest != null)
+            if (postalCodesResult != null)
             {
-                var driveTimesModel = ProcessPostalCodesResult(madeRequest);
+                var driveTimesModel = ProcessPostalCodesResult(postalCodesResult);
                 if (driveTimesModel.Any())
                 {
                     var districtDictionary = _repository
@@ -298,10 +298,10 @@ namespace MivoRix.Web.BusinessLogic
             {
                 var existing = site.SiteDriveTimeDistricts.Where(record => record.SegmentMinuteId == segmentId).ToList();
 
-                foreach (var segment30Item in existing)
+                foreach (var existingItem in existing)
                 {
-                    site.SiteDriveTimeDistricts.Remove(segment30Item);
-                    _repository.Delete(segment30Item);
+                    site.SiteDriveTimeDistricts.Remove(existingItem);
+                    _repository.Delete(existingItem);
                 }
 
                 foreach (var districtItem in districtBySegment)

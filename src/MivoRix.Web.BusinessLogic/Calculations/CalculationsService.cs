@@ -425,7 +425,7 @@ namespace MivoRix.Web.BusinessLogic.Calculations
             var results = new List<ProjectedRequirements>();
             for (var index = 0; index < years.Count; index++)
             {
-                var localEVProbability = new ProjectedRequirements
+                var requirements = new ProjectedRequirements
                 {
                     Year = years[index]
                 };
@@ -433,14 +433,14 @@ namespace MivoRix.Web.BusinessLogic.Calculations
                 if (projection != null)
                 {
                     var evPenetration = base.Divide(projection.TotalEVsRegistered, projection.TotalCarsRegistered);
-                    localEVProbability.LocalEVPenetration = evPenetration * ixteLixScore;
-                    localEVProbability.EVChargingBaysRequired = (int)Math.Ceiling(siteParkingSpaces
+                    requirements.LocalEVPenetration = evPenetration * ixteLixScore;
+                    requirements.EVChargingBaysRequired = (int)Math.Ceiling(siteParkingSpaces
                         * (evPenetration + 0.02m)
                         * ixteLixScore
                         * siteParkingOccupancy);
                 }
 
-                results.Add(localEVProbability);
+                results.Add(requirements);
             }
 
             return results;
@@ -452,11 +452,11 @@ namespace MivoRix.Web.BusinessLogic.Calculations
             var iceCO2Emissions = statistics.FirstOrDefault(statistic => !statistic.VehicleElectrictTypeId.HasValue).CO2Emissions;
             var convertGramsToTons = Convert.ToDecimal(Math.Pow(10, 6));
 
-            var electricTypeCumulativeNumber = this.CalculateCO2CumulativeNumber(vehicles, ElectrictTypesEnum.PureElectric, results.Year);
+            var pureElectricCumulativeNumber = this.CalculateCO2CumulativeNumber(vehicles, ElectrictTypesEnum.PureElectric, results.Year);
             var pureElectricOperand = this.CalculateCO2EmissionsOperand(
                 ElectrictTypesEnum.PureElectric,
                 statistics.FirstOrDefault(statistic => statistic.VehicleElectrictTypeId == (int)ElectrictTypesEnum.PureElectric),
-                electricTypeCumulativeNumber, iceCO2Emissions, convertGramsToTons);
+                pureElectricCumulativeNumber, iceCO2Emissions, convertGramsToTons);
 
             var plugInCumulativeNumber = this.CalculateCO2CumulativeNumber(vehicles, ElectrictTypesEnum.PlugInHybrid, results.Year);
             var plugInOperand = this.CalculateCO2EmissionsOperand(
@@ -605,13 +605,13 @@ namespace MivoRix.Web.BusinessLogic.Calculations
             // Calculate Chargers
             foreach (var chargerBay in chargerBays)
             {
-                var chargers = this.CalculateSlowChargers(chargerBay);
+                var slowChargers = this.CalculateSlowChargers(chargerBay);
                 var fastChargers = this.CalculateFastChargers(chargerBay);
                 var teslaRapidChargers = this.CalculateTeslaRapidChargers(chargerBay);
                 var nonTeslaRapidChargers = this.CalculateNonTeslaRapidChargers(chargerBay);
-                var yearlyChargersTotals = chargers + fastChargers + teslaRapidChargers;
+                var yearlyChargersTotals = slowChargers + fastChargers + teslaRapidChargers;
 
-                results.Chargers[ChargerConnectionEnum.Slow].Total += chargers;
+                results.Chargers[ChargerConnectionEnum.Slow].Total += slowChargers;
                 results.Chargers[ChargerConnectionEnum.Fast].Total += fastChargers;
                 results.Chargers[ChargerConnectionEnum.RapidTesla].Total += teslaRapidChargers;
                 results.Chargers[ChargerConnectionEnum.RapidNonTesla].Total += nonTeslaRapidChargers;
@@ -619,7 +619,7 @@ namespace MivoRix.Web.BusinessLogic.Calculations
                 var isFreeChargerBay = !string.IsNullOrEmpty(chargerBay.UsageCost) && chargerBay.UsageCost.ToLower().Contains("free");
                 if (isFreeChargerBay)
                 {
-                    results.Chargers[ChargerConnectionEnum.Slow].FreeUsageCostCount += chargers;
+                    results.Chargers[ChargerConnectionEnum.Slow].FreeUsageCostCount += slowChargers;
                     results.Chargers[ChargerConnectionEnum.Fast].FreeUsageCostCount += fastChargers;
                     results.Chargers[ChargerConnectionEnum.RapidTesla].FreeUsageCostCount += teslaRapidChargers;
                     results.Chargers[ChargerConnectionEnum.RapidNonTesla].FreeUsageCostCount += nonTeslaRapidChargers;
@@ -659,7 +659,7 @@ namespace MivoRix.Web.BusinessLogic.Calculations
                     }
                 }
 
-                results.Chargers[ChargerConnectionEnum.Slow] = this.CalculateChargersYearlyTotals(results.Chargers[ChargerConnectionEnum.Slow], chargers, chargerBay, isFreeChargerBay, isUnknownChargerBay);
+                results.Chargers[ChargerConnectionEnum.Slow] = this.CalculateChargersYearlyTotals(results.Chargers[ChargerConnectionEnum.Slow], slowChargers, chargerBay, isFreeChargerBay, isUnknownChargerBay);
                 results.Chargers[ChargerConnectionEnum.Fast] = this.CalculateChargersYearlyTotals(results.Chargers[ChargerConnectionEnum.Fast], fastChargers, chargerBay, isFreeChargerBay, isUnknownChargerBay);
                 results.Chargers[ChargerConnectionEnum.RapidNonTesla] = this.CalculateChargersYearlyTotals(results.Chargers[ChargerConnectionEnum.RapidNonTesla], nonTeslaRapidChargers, chargerBay, isFreeChargerBay, isUnknownChargerBay);
                 results.Chargers[ChargerConnectionEnum.RapidTesla] = this.CalculateChargersYearlyTotals(results.Chargers[ChargerConnectionEnum.RapidTesla], teslaRapidChargers, chargerBay, isFreeChargerBay, isUnknownChargerBay);

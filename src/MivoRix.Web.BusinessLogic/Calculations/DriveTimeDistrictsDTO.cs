@@ -16,25 +16,25 @@ namespace MivoRix.Web.BusinessLogic.Calculations
             {
                 var segmentDictionary = districts.GroupBy(@record => @record.SegmentMinuteId).ToDictionary(@record => @record.Key, @record => @record.Select(x => x.DistrictId).ToList());
 
-                List<int> districtDistance;
-                if (segmentDictionary.TryGetValue(1, out districtDistance))
+                List<int> districtIds;
+                if (segmentDictionary.TryGetValue(1, out districtIds))
                 {
-                    Segment15 = districtDistance;
+                    Segment15 = districtIds;
                 }
 
-                if (segmentDictionary.TryGetValue(2, out districtDistance))
+                if (segmentDictionary.TryGetValue(2, out districtIds))
                 {
-                    Segment30 = districtDistance;
+                    Segment30 = districtIds;
                 }
 
-                if (segmentDictionary.TryGetValue(3, out districtDistance))
+                if (segmentDictionary.TryGetValue(3, out districtIds))
                 {
-                    Segment45 = districtDistance;
+                    Segment45 = districtIds;
                 }
 
-                if (segmentDictionary.TryGetValue(4, out districtDistance))
+                if (segmentDictionary.TryGetValue(4, out districtIds))
                 {
-                    Segment60 = districtDistance;
+                    Segment60 = districtIds;
                 }
             }
         }

@@ -13,15 +13,15 @@ namespace MivoRix.Web.BusinessLogic.Calculations
 
             coefficient = coefficient ?? 1;
 
-            var v = vehicles;
+            var selectedVehicles = vehicles;
             if (distictIds != null)
             {
-                v = v.Where(@record => distictIds.Contains(@record.PostalDistrictId)).ToList();
+                selectedVehicles = selectedVehicles.Where(@record => distictIds.Contains(@record.PostalDistrictId)).ToList();
             }
 
-            var dict = v.GroupBy(@record => @record.VehicleElectrictTypeId).ToDictionary(@record => @record.Key, @record => @record.ToList());
+            var vehiclesByType = selectedVehicles.GroupBy(@record => @record.VehicleElectrictTypeId).ToDictionary(@record => @record.Key, @record => @record.ToList());
             List<Vehicle> data;
-            if (dict.TryGetValue(1, out data))
+            if (vehiclesByType.TryGetValue(1, out data))
             {
                 this.TotalPureElectric = Convert.ToInt32(data.Count * coefficient.Value);
                 if (calculateQuarter)
@@ -35,7 +35,7 @@ namespace MivoRix.Web.BusinessLogic.Calculations
                 }
             }
 
-            if (dict.TryGetValue(2, out data))
+            if (vehiclesByType.TryGetValue(2, out data))
             {
                 this.TotalPluginHybrid = Convert.ToInt32(data.Count * coefficient.Value);
                 if (calculateQuarter)
@@ -49,7 +49,7 @@ namespace MivoRix.Web.BusinessLogic.Calculations
                 }
             }
 
-            if (dict.TryGetValue(3, out data))
+            if (vehiclesByType.TryGetValue(3, out data))
             {
                 this.TotalRangeExtender = Convert.ToInt32(data.Count * coefficient.Value);
                 if (calculateQuarter)

@@ -79,31 +79,31 @@ namespace MivoRix.Web.BusinessLogic.Services
             var chargerBayBySpeedNumbers = ReadChargerBayBySpeedNumbers(driveTimeDistricts);
             var chargerBaySpeedNumbers = ReadChargerBaySpeedNumbers(driveTimeDistricts);
 
-            var drivetime15MinElectricVehiclesNumbers = ReadElectricVehiclesNumbers(vehicles, driveTimeDistricts, carNumbers);
-            var drivetime15MinElectricVehiclesNumbers15Min = ReadElectricVehiclesNumbers(vehicles, driveTimeDistricts, carNumbers, DriveTimeSegmentIdsEnum.Segment15);
+            var nationalElectricVehiclesNumbers = ReadElectricVehiclesNumbers(vehicles, driveTimeDistricts, carNumbers);
+            var drivetime15MinElectricVehiclesNumbers = ReadElectricVehiclesNumbers(vehicles, driveTimeDistricts, carNumbers, DriveTimeSegmentIdsEnum.Segment15);
             var drivetime30MinElectricVehiclesNumbers = ReadElectricVehiclesNumbers(vehicles, driveTimeDistricts, carNumbers, DriveTimeSegmentIdsEnum.Segment30);
             var drivetime45MinElectricVehiclesNumbers = ReadElectricVehiclesNumbers(vehicles, driveTimeDistricts, carNumbers, DriveTimeSegmentIdsEnum.Segment45);
             var drivetime60MinElectricVehiclesNumbers = ReadElectricVehiclesNumbers(vehicles, driveTimeDistricts, carNumbers, DriveTimeSegmentIdsEnum.Segment60);
             var pevMarketDensity = _calculationsService.CalculatePEVDensityScore(
                 drivetime60MinElectricVehiclesNumbers.Total,
                 carNumbers.TotalInSegment60Min,
-                drivetime15MinElectricVehiclesNumbers.Total,
+                nationalElectricVehiclesNumbers.Total,
                 carNumbers.TotalNational
             );
             var marketGrowth = _calculationsService.CalculateMarketGrowthScore(vehicles, driveTimeDistricts.GetDistrictIds(DriveTimeSegmentIdsEnum.Segment60));
             var networkReliance = _calculationsService.CalculateNetworkRelianceScore(
                 drivetime60MinElectricVehiclesNumbers.TotalPureElectric,
                 drivetime60MinElectricVehiclesNumbers.Total,
-                drivetime15MinElectricVehiclesNumbers.TotalPureElectric,
-                drivetime15MinElectricVehiclesNumbers.Total
+                nationalElectricVehiclesNumbers.TotalPureElectric,
+                nationalElectricVehiclesNumbers.Total
             );
             var demandScore = _calculationsService.CalculateEVMarketScore(parameters, pevMarketDensity.Score, marketGrowth.Score, networkReliance.Score);
 
             var chargerDensity = _calculationsService.CalculateChargerDensityScore(
                 chargerBayBySpeedNumbers.TotalInLocalMarket,
-                drivetime15MinElectricVehiclesNumbers15Min.Total,
+                drivetime15MinElectricVehiclesNumbers.Total,
                 chargerBayBySpeedNumbers.TotalInNationalMarket,
-                drivetime15MinElectricVehiclesNumbers.Total
+                nationalElectricVehiclesNumbers.Total
             );
             var chargingSpeedAverage = _calculationsService.CalculateChargingSpeedScore(
                 chargerBaySpeedNumbers.KwInLocalMarket,
@@ -133,7 +133,7 @@ namespace MivoRix.Web.BusinessLogic.Services
             var numberOfPeople = _repository.Set<SocioPopulation>().Where(x => driveTimeDistricts.Segment60.Contains(x.DistrictId)).Sum(x => x.People);
             report.NumberOfPeople = numberOfPeople;
             report.NumberOfHouseholds = socioEconomicScore.HourseholdsInLocalMarket;
-            report.PluginEVDrivetime15Min = drivetime15MinElectricVehiclesNumbers15Min.Total;
+            report.PluginEVDrivetime15Min = drivetime15MinElectricVehiclesNumbers.Total;
             report.PluginEVDrivetime30Min = drivetime30MinElectricVehiclesNumbers.Total;
             report.PluginEVDrivetime45Min = drivetime45MinElectricVehiclesNumbers.Total;
             report.PluginEVDrivetime60Min = drivetime60MinElectricVehiclesNumbers.Total;
@@ -187,8 +187,8 @@ namespace MivoRix.Web.BusinessLogic.Services
                 new MarketIndex { Title = "Range Extender", InLocalMarket = drivetime60MinElectricVehiclesNumbers.TotalRangeExtender }
             });
             report.EVMarketIndexGrowth = BuildReportVisual(_calculationsService.CalculateMarketGrowthIndex(vehicles, driveTimeDistricts.Segment60));
-            report.MostPopularEVs = BuildReportVisual(_calculationsService.CalculateMostPopularEVs(vehicles, ReadPopularBrands(), driveTimeDistricts.Segment60, drivetime60MinElectricVehiclesNumbers.Total, drivetime15MinElectricVehiclesNumbers.Total, carNumbers.TotalInSegment60Min, carNumbers.TotalNational));
-            var chargerIndex = _calculationsService.CalculateNumberOfRegisteredVehiclesPerCharger(drivetime15MinElectricVehiclesNumbers.Total, chargerBayBySpeedNumbers.TotalInNationalMarket, drivetime15MinElectricVehiclesNumbers15Min.Total, chargerBayBySpeedNumbers.TotalInLocalMarket);
+            report.MostPopularEVs = BuildReportVisual(_calculationsService.CalculateMostPopularEVs(vehicles, ReadPopularBrands(), driveTimeDistricts.Segment60, drivetime60MinElectricVehiclesNumbers.Total, nationalElectricVehiclesNumbers.Total, carNumbers.TotalInSegment60Min, carNumbers.TotalNational));
+            var chargerIndex = _calculationsService.CalculateNumberOfRegisteredVehiclesPerCharger(nationalElectricVehiclesNumbers.Total, chargerBayBySpeedNumbers.TotalInNationalMarket, drivetime15MinElectricVehiclesNumbers.Total, chargerBayBySpeedNumbers.TotalInLocalMarket);
             report.NumberOfRegisteredVehiclesPerCharger = BuildReportVisual(chargerIndex);
 
             //Socio Economical Data
@@ -370,18 +370,18 @@ namespace MivoRix.Web.BusinessLogic.Services
                     .Include("PostalDistrict")
                     .Include("PostalDistrict.Region")
                     .ToList());
-            var chargerApiss = _repository
+            var chargerBays = _repository
                     .SetNoTracking<ChargersApi>()
                     .Include("ChargerConnections")
                     .Include("PostalDistrict")
                     .Include("PostalDistrict.Region")
                     .ToList();
-            var currentQuarterTextValue = ReadCurrentQuarter();
+            var currentQuarter = ReadCurrentQuarter();
             var quarterlyAndYearlyData = _calculationsService.CalculateQuarterlySalesRegistrationsAndYearlyVehiclesOwnershipAndCapabilities(
-                quarterYear: currentQuarterTextValue.Item1,
-                quarterIndex: currentQuarterTextValue.Item2,
+                quarterYear: currentQuarter.Item1,
+                quarterIndex: currentQuarter.Item2,
                 vehicles: vehicles,
-                chargerBays: chargerApiss,
+                chargerBays: chargerBays,
                 regions: _repository.SetNoTracking<Region>().ToList()
             );
             dashboard.QuarterlySales = quarterlyAndYearlyData.QuarterlySales;
@@ -404,7 +404,7 @@ namespace MivoRix.Web.BusinessLogic.Services
 
             var numberOfChargingBays = quarterlyAndYearlyData.Chargers.Values.Sum(type => type.Total);
             dashboard.NumberOfChargingBays = numberOfChargingBays;
-            dashboard.NumberOfChargingLocations = chargerApiss.Count;
+            dashboard.NumberOfChargingLocations = chargerBays.Count;
 
             dashboard.Chargers = quarterlyAndYearlyData.Chargers;
             dashboard.ChargerUsage = _calculationsService.CalculateChargerUsageSessions(_repository.SetNoTracking<QuarterlySessionsPerCharger>().ToList());
