@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using MivoRix.Web.BusinessLogic.Models.Sites;
 using IxteLix.Web.Data;
+using IxteLix.Web.Common.Enums;
 using AutoMapper;
 using Newtonsoft.Json;
 
@@ -239,10 +240,10 @@ namespace MivoRix.Web.BusinessLogic
                         .SetNoTracking<PostalDistrict>()
                         .ToDictionary(x => x.District, x=> x.Id);
 
-                    SetSiteDriveTimeSegment(site, driveTimesModel.Segment15, districtDictionary, 1);
-                    SetSiteDriveTimeSegment(site, driveTimesModel.Segment30, districtDictionary, 2);
-                    SetSiteDriveTimeSegment(site, driveTimesModel.Segment45, districtDictionary, 3);
-                    SetSiteDriveTimeSegment(site, driveTimesModel.Segment60, districtDictionary, 4);
+                    SetSiteDriveTimeSegment(site, driveTimesModel.Segment15, districtDictionary, (int)DriveTimeSegmentIdsEnum.Segment15);
+                    SetSiteDriveTimeSegment(site, driveTimesModel.Segment30, districtDictionary, (int)DriveTimeSegmentIdsEnum.Segment30);
+                    SetSiteDriveTimeSegment(site, driveTimesModel.Segment45, districtDictionary, (int)DriveTimeSegmentIdsEnum.Segment45);
+                    SetSiteDriveTimeSegment(site, driveTimesModel.Segment60, districtDictionary, (int)DriveTimeSegmentIdsEnum.Segment60);
                 }
             }
         }

@@ -59,7 +59,7 @@ namespace MivoRix.Web.BusinessLogic
                 RegistrationKey = Guid.NewGuid().ToString().Replace("-" , string.Empty),
                 CreatedOn = DateTime.UtcNow,
                 Expired = false,
-                UserRole = companyId == 1 ? "Administrator" : "User",
+                UserRole = companyId == 1 ? UserRolesEnum.ADMINISTRATOR : UserRolesEnum.USER,
                 InvitedByUserId = userId
             };
 

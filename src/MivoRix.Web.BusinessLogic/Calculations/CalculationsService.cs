@@ -579,11 +579,11 @@ namespace MivoRix.Web.BusinessLogic.Calculations
                 {
                     if (vehicle.RegisterDate.Year <= results.YearlyElectricVehiclesOwnership[index].Year)
                     {
-                        if (vehicle.OwnerShipTypeId == 1)
+                        if (vehicle.OwnerShipTypeId == (int)OwnerShipTypeEnum.Company)
                         {
                             results.YearlyElectricVehiclesOwnership[index].CompanyVehiclesCount++;
                         }
-                        if (vehicle.OwnerShipTypeId == 2)
+                        if (vehicle.OwnerShipTypeId == (int)OwnerShipTypeEnum.Private)
                         {
                             results.YearlyElectricVehiclesOwnership[index].PrivateVehiclesCount++;
                         }

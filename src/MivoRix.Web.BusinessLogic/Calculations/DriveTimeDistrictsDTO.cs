@@ -17,22 +17,22 @@ namespace MivoRix.Web.BusinessLogic.Calculations
                 var segmentDictionary = districts.GroupBy(@record => @record.SegmentMinuteId).ToDictionary(@record => @record.Key, @record => @record.Select(x => x.DistrictId).ToList());
 
                 List<int> districtIds;
-                if (segmentDictionary.TryGetValue(1, out districtIds))
+                if (segmentDictionary.TryGetValue((int)DriveTimeSegmentIdsEnum.Segment15, out districtIds))
                 {
                     Segment15 = districtIds;
                 }
 
-                if (segmentDictionary.TryGetValue(2, out districtIds))
+                if (segmentDictionary.TryGetValue((int)DriveTimeSegmentIdsEnum.Segment30, out districtIds))
                 {
                     Segment30 = districtIds;
                 }
 
-                if (segmentDictionary.TryGetValue(3, out districtIds))
+                if (segmentDictionary.TryGetValue((int)DriveTimeSegmentIdsEnum.Segment45, out districtIds))
                 {
                     Segment45 = districtIds;
                 }
 
-                if (segmentDictionary.TryGetValue(4, out districtIds))
+                if (segmentDictionary.TryGetValue((int)DriveTimeSegmentIdsEnum.Segment60, out districtIds))
                 {
                     Segment60 = districtIds;
                 }

@@ -1,3 +1,4 @@
+using IxteLix.Web.Common.Enums;
 using IxteLix.Web.Data;
 using System;
 using System.Collections.Generic;
@@ -21,7 +22,7 @@ namespace MivoRix.Web.BusinessLogic.Calculations
 
             var vehiclesByType = selectedVehicles.GroupBy(@record => @record.VehicleElectrictTypeId).ToDictionary(@record => @record.Key, @record => @record.ToList());
             List<Vehicle> data;
-            if (vehiclesByType.TryGetValue(1, out data))
+            if (vehiclesByType.TryGetValue((int)ElectrictTypesEnum.PureElectric, out data))
             {
                 this.TotalPureElectric = Convert.ToInt32(data.Count * coefficient.Value);
                 if (calculateQuarter)
@@ -35,7 +36,7 @@ namespace MivoRix.Web.BusinessLogic.Calculations
                 }
             }
 
-            if (vehiclesByType.TryGetValue(2, out data))
+            if (vehiclesByType.TryGetValue((int)ElectrictTypesEnum.PlugInHybrid, out data))
             {
                 this.TotalPluginHybrid = Convert.ToInt32(data.Count * coefficient.Value);
                 if (calculateQuarter)
@@ -49,7 +50,7 @@ namespace MivoRix.Web.BusinessLogic.Calculations
                 }
             }
 
-            if (vehiclesByType.TryGetValue(3, out data))
+            if (vehiclesByType.TryGetValue((int)ElectrictTypesEnum.RangeExtender, out data))
             {
                 this.TotalRangeExtender = Convert.ToInt32(data.Count * coefficient.Value);
                 if (calculateQuarter)

@@ -1,3 +1,4 @@
+using IxteLix.Web.Common.Enums;
 using IxteLix.Web.Data;
 using System.Collections.Generic;
 using System.Linq;
@@ -20,7 +21,7 @@ namespace MivoRix.Web.BusinessLogic.Calculations
             {
                 if (_private == null)
                 {
-                    _private = All.Where(x => x.OwnerShipTypeId == 2).ToList();
+                    _private = All.Where(x => x.OwnerShipTypeId == (int)OwnerShipTypeEnum.Private).ToList();
                 }
                 return _private;
             }
@@ -33,7 +34,7 @@ namespace MivoRix.Web.BusinessLogic.Calculations
             {
                 if (_fleet == null)
                 {
-                    _fleet = All.Where(x => x.OwnerShipTypeId == 1).ToList();
+                    _fleet = All.Where(x => x.OwnerShipTypeId == (int)OwnerShipTypeEnum.Company).ToList();
                 }
                 return _fleet;
             }
@@ -46,7 +47,7 @@ namespace MivoRix.Web.BusinessLogic.Calculations
             {
                 if (_privateOrFleet == null)
                 {
-                    _privateOrFleet = All.Where(vehicle => vehicle.OwnerShipTypeId == 1 || vehicle.OwnerShipTypeId == 2).ToList();
+                    _privateOrFleet = All.Where(vehicle => vehicle.OwnerShipTypeId == (int)OwnerShipTypeEnum.Company || vehicle.OwnerShipTypeId == (int)OwnerShipTypeEnum.Private).ToList();
                 }
                 return _privateOrFleet;
             }
