@@ -121,11 +121,11 @@ namespace MivoRix.Web.BusinessLogic
                     {
                         connection.ConnectionSpeed = "SLOW CHARGER";
 
-                        if (connection.ConnectionPowerkW >= Convert.ToDecimal(7) && connection.ConnectionPowerkW <= Convert.ToDecimal(22))
+                        if (connection.ConnectionPowerkW >= 7 && connection.ConnectionPowerkW <= 22)
                         {
                             connection.ConnectionSpeed = "FAST CHARGER";
                         }
-                        else if (connection.ConnectionPowerkW > Convert.ToDecimal(22))
+                        else if (connection.ConnectionPowerkW > 22)
                         {
                             connection.ConnectionSpeed = "RAPID CHARGER";
                         }

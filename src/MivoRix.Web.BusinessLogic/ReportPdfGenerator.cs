@@ -153,8 +153,8 @@ namespace MivoRix.Web.BusinessLogic
                     var evAdoptionScoreTitle = dto.EVAdoptionScoreSectionTitle.Split(' ');
                     pdfFormFields.SetField("Input Field 69", evAdoptionScoreTitle.Length > 2 ? evAdoptionScoreTitle[0] + " " + evAdoptionScoreTitle[1] : dto.EVAdoptionScoreSectionTitle);
                     pdfFormFields.SetField("Input Field 70", (evAdoptionScoreTitle.Length > 2 ? string.Join(" ", evAdoptionScoreTitle.Skip(2)) : string.Empty) + " " + FormatService.NumberToString(dto.EVAdoptionScore.Value, null) + "%");
-                    pdfFormFields.SetField("Input Field 72", FormatService.NumberToString((decimal)dto.NumberOfPeople, null) + " People");
-                    pdfFormFields.SetField("Input Field 73", FormatService.NumberToString((decimal)dto.NumberOfHouseholds, null) + " Households");
+                    pdfFormFields.SetField("Input Field 72", FormatService.NumberToString(dto.NumberOfPeople, null) + " People");
+                    pdfFormFields.SetField("Input Field 73", FormatService.NumberToString(dto.NumberOfHouseholds, null) + " Households");
                     pdfFormFields.SetField("Input Field 74", dto.AverageNumberOfCarsOwnedByHouseholdSectionTitle);
                     pdfFormFields.SetField("Input Field 75", dto.CarOwnership.Name);
                     pdfFormFields.SetField("Input Field 76", dto.CarOwnership.Category);
@@ -184,7 +184,7 @@ namespace MivoRix.Web.BusinessLogic
                     foreach(ProjectedRequirements projectedRequirement in  dto.ForecastProjectedRequirements)
                     {
                         pdfFormFields.SetField(string.Format("Input Field {0}", ++nextInputFieldId), projectedRequirement.Year.ToString());
-                        pdfFormFields.SetField(string.Format("Input Field {0}", ++nextInputFieldId), FormatService.NumberToString((decimal)projectedRequirement.EVChargingBaysRequired, null) ?? "");
+                        pdfFormFields.SetField(string.Format("Input Field {0}", ++nextInputFieldId), FormatService.NumberToString(projectedRequirement.EVChargingBaysRequired, null) ?? "");
                     }
                     pdfFormFields.SetField("Input Field 97", dto.VehicleMarketPenetrationAndAnnualSalesForecastSectionTitle);
                     over = stamper.GetOverContent(6);
@@ -219,8 +219,7 @@ namespace MivoRix.Web.BusinessLogic
         private Byte[] GetTemplate()
         {
             var filepath = FilesService.GetPhysicalPath(@"static\templates\IxteLix_Report.pdf", "files/");
-            byte[] document = System.IO.File.ReadAllBytes(filepath);
-            return document;
+            return System.IO.File.ReadAllBytes(filepath);
         }
 
         private void InsertImage(PdfContentByte pdfContent, string imagePath, float? width, float? height, float x, float y)

@@ -308,8 +308,7 @@ namespace MivoRix.Web.BusinessLogic.Calculations
 
         private decimal GetReallocationCoefficient(int totalCarsSegment, int totalCarsNational)
         {
-            decimal reallocationCoefficient = Convert.ToDecimal(totalCarsSegment) / Convert.ToDecimal(totalCarsNational);
-            return reallocationCoefficient;
+            return Convert.ToDecimal(totalCarsSegment) / Convert.ToDecimal(totalCarsNational);
         }
 
         public MarketIndex CalculateNumberOfRegisteredVehiclesPerCharger(int numberOfEVsNationalMarket, int numberOfChargerBaysNationalMarket, int numberOfEVsLocalMarket, int numberOfChargerBaysLocalMarket)
@@ -329,7 +328,7 @@ namespace MivoRix.Web.BusinessLogic.Calculations
         {
             var householdsCarOwnership = this.CalculateCarOwnershipScore(carNumbers.TotalInSegment60Min, carNumbers.TotalNational, socioNumbers.HouseholdsInLocalMarket, socioNumbers.HouseholdsInNationalMarket);
             var driveToWork = this.CalculateDriveToWorkScore(socioNumbers.PeopleDrivingInLocalMarket, socioNumbers.PeopleInLocalMarket, socioNumbers.PeopleDrivingInNationalMarket, socioNumbers.PeopleInNationalMarket);
-            var income = this.CalculateIncomeScore(socioNumbers.IncomeAfterHousingInNationalMarket, (decimal)socioNumbers.QualificationsPeople16PlusInNationalMarketWithIncomeStatistics, socioNumbers.IncomeAfterHousingInLocalMarket, (decimal)socioNumbers.QualificationsPeople16PlusInLocalMarketWithIncomeStatistics);
+            var income = this.CalculateIncomeScore(socioNumbers.IncomeAfterHousingInNationalMarket, socioNumbers.QualificationsPeople16PlusInNationalMarketWithIncomeStatistics, socioNumbers.IncomeAfterHousingInLocalMarket, socioNumbers.QualificationsPeople16PlusInLocalMarketWithIncomeStatistics);
             var qualification = this.CalculateQualificationScore(socioNumbers.QualificationsPeopleLevel4InLocalMarket, socioNumbers.QualificationsPeople16PlusInLocalMarket, socioNumbers.QualificationsPeopleLevel4InNationalMarket, socioNumbers.QualificationsPeople16PlusInNationalMarket);
             var householdsWithDedicatedParkingSpace = this.CalculateParkingScore(households, parkingCoeficients, driveTimeDestrictsDTO.Segment60);
 
@@ -485,7 +484,7 @@ namespace MivoRix.Web.BusinessLogic.Calculations
             if (electricTypeStatistics != null)
             {
                 result = (electricTypeCumulativeNumber * electricTypeStatistics.YearlyKmDriven) *
-                                                    base.Divide(Convert.ToDecimal(iceCO2Emissions - electricTypeStatistics.CO2Emissions), poweredDivisor);
+                                                    base.Divide(iceCO2Emissions - electricTypeStatistics.CO2Emissions, poweredDivisor);
             }
 
             return result;
@@ -493,9 +492,9 @@ namespace MivoRix.Web.BusinessLogic.Calculations
 
         public decimal CalculateAvarageAgeOfEVCars(VehiclesDTO vehicles, DateTime previousQuarterEndDate)
         {
-            var sum = vehicles.All.AsParallel().Sum(vehicle => base.Divide(Convert.ToDecimal((previousQuarterEndDate - vehicle.RegisterDate).TotalDays), (decimal)365));
+            var sum = vehicles.All.AsParallel().Sum(vehicle => base.Divide(Convert.ToDecimal((previousQuarterEndDate - vehicle.RegisterDate).TotalDays), 365));
 
-            return base.Divide(Convert.ToDecimal(sum), vehicles.All.Count);
+            return base.Divide(sum, vehicles.All.Count);
         }
 
         public CalculationsWrapperDTO CalculateQuarterlySalesRegistrationsAndYearlyVehiclesOwnershipAndCapabilities(int currentQuarterYear, int currentQuarterIndex, VehiclesDTO vehicles, List<ChargersApi> chargerBays, List<Region> regions)
@@ -780,15 +779,7 @@ namespace MivoRix.Web.BusinessLogic.Calculations
                         {
                             return records.ToDictionary(item => item.Id, item => records.ToList());
                         }).SelectMany(record => record.Values)
-                            .Max(record => record.Max(item => item.Quantity)).HasValue ?
-                                    chargerBay.ChargerConnections
-                                        .Where(record => this.NonTeslaRapidChargers(record))
-                                            .ToList().GroupBy(record => record.ChargerUuId,
-                                                (uuId, records) =>
-                                                {
-                                                    return records.ToDictionary(item => item.Id, item => records.ToList());
-                                                }).SelectMany(record => record.Values)
-                                                .Max(record => record.Max(item => item.Quantity)).Value : 0;
+                            .Max(record => record.Max(item => item.Quantity)) ?? 0;
 
         public BatterySizeDTO CalculateBatterySizeAverage(VehiclesDTO vehicles, QuarterDTO currentQuarter)
         {
@@ -829,7 +820,7 @@ namespace MivoRix.Web.BusinessLogic.Calculations
                 totalFreeCount += combinedChargers.FreeUsageCostCount;
                 totalCount += combinedChargers.Total;
             }
-            return base.Divide(Convert.ToDecimal(totalFreeCount), Convert.ToDecimal(totalCount)) * 100;
+            return base.Divide(totalFreeCount, totalCount) * 100;
         }
 
         private ChargerDTO CalculateChargersYearlyTotals(ChargerDTO chargers, int calculatedChargersCount, ChargersApi chargerBay, bool isFreeChargerBay, bool isUnknownChargerBay)
@@ -861,7 +852,7 @@ namespace MivoRix.Web.BusinessLogic.Calculations
                                         .ThenByDescending(record => record.QuarterIndex)
                                         .FirstOrDefault();
             result.CurrentYear = currentQuarter.QuarterYear;
-            result.ChargerUsageSessionsPerDay = base.Divide((decimal)currentQuarter.SessionsPerCharger, base.Divide(365, (decimal)4));
+            result.ChargerUsageSessionsPerDay = base.Divide(currentQuarter.SessionsPerCharger, base.Divide(365, 4));
 
             var currentYerQuarters = quarters.Where(record => record.QuarterYear == currentQuarter.QuarterYear)
                                             .OrderByDescending(record => record.QuarterIndex);
@@ -874,9 +865,9 @@ namespace MivoRix.Web.BusinessLogic.Calculations
             var previousYear = previousYerQuarters.Sum(record => record.SessionsPerCharger);
             var previousYearMinusOne = previousYearMinusOneQuarters.Sum(record => record.SessionsPerCharger);
 
-            var currentYearAverage = base.Divide((decimal)current, currentYerQuarters.FirstOrDefault()?.QuarterIndex ?? 1);
-            var previousYearAverage = base.Divide((decimal)previousYear, previousYerQuarters.FirstOrDefault()?.QuarterIndex ?? 1);
-            var previousYearMinusOneAverage = base.Divide((decimal)previousYearMinusOne, previousYearMinusOneQuarters.FirstOrDefault()?.QuarterIndex ?? 1);
+            var currentYearAverage = base.Divide(current, currentYerQuarters.FirstOrDefault()?.QuarterIndex ?? 1);
+            var previousYearAverage = base.Divide(previousYear, previousYerQuarters.FirstOrDefault()?.QuarterIndex ?? 1);
+            var previousYearMinusOneAverage = base.Divide(previousYearMinusOne, previousYearMinusOneQuarters.FirstOrDefault()?.QuarterIndex ?? 1);
 
             result.ChargerUsageSessionsGrowthInCurrentYear = (base.Divide(currentYearAverage, previousYearAverage) - 1) * 100;
             result.ChargerUsageSessionsGrowthInPreviousYear = (base.Divide(previousYearAverage, previousYearMinusOneAverage) - 1) * 100;
@@ -916,10 +907,10 @@ namespace MivoRix.Web.BusinessLogic.Calculations
                             + segmentRecord.FlatConversion * parkingCoeficients.FlatConversion
                             + segmentRecord.FlatWithinCommercialBuilding * parkingCoeficients.FlatWithinCommercialBuilding
                             + segmentRecord.CaravanOrTemporary * parkingCoeficients.CaravanOrTemporary);
-                        driveTimeDestrictsTotalHouseholdsInDistricts += (decimal)segmentRecord.AllProperties;
+                        driveTimeDestrictsTotalHouseholdsInDistricts += segmentRecord.AllProperties;
                     }
 
-                    nationalTotalHouseholdsInDistricts += (decimal)segmentRecord.AllProperties;
+                    nationalTotalHouseholdsInDistricts += segmentRecord.AllProperties;
                 }
             }
 

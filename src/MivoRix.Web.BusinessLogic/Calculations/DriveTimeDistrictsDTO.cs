@@ -14,7 +14,7 @@ namespace MivoRix.Web.BusinessLogic.Calculations
             Districts = districts;
             if (districts != null)
             {
-                var segmentDictionary = districts.GroupBy(@record => @record.SegmentMinuteId).ToDictionary(@record => @record.Key, @record => @record.Select(x => x.DistrictId).ToList());
+                var segmentDictionary = districts.GroupBy(record => record.SegmentMinuteId).ToDictionary(record => record.Key, record => record.Select(x => x.DistrictId).ToList());
 
                 List<int> districtIds;
                 if (segmentDictionary.TryGetValue((int)DriveTimeSegmentIdsEnum.Segment15, out districtIds))

@@ -17,20 +17,20 @@ namespace MivoRix.Web.BusinessLogic.Calculations
             var selectedVehicles = vehicles;
             if (distictIds != null)
             {
-                selectedVehicles = selectedVehicles.Where(@record => distictIds.Contains(@record.PostalDistrictId)).ToList();
+                selectedVehicles = selectedVehicles.Where(record => distictIds.Contains(record.PostalDistrictId)).ToList();
             }
 
-            var vehiclesByType = selectedVehicles.GroupBy(@record => @record.VehicleElectrictTypeId).ToDictionary(@record => @record.Key, @record => @record.ToList());
+            var vehiclesByType = selectedVehicles.GroupBy(record => record.VehicleElectrictTypeId).ToDictionary(record => record.Key, record => record.ToList());
             List<Vehicle> data;
             if (vehiclesByType.TryGetValue((int)ElectrictTypesEnum.PureElectric, out data))
             {
                 this.TotalPureElectric = Convert.ToInt32(data.Count * coefficient.Value);
                 if (calculateQuarter)
                 {
-                    this.TotalPureElectric = Convert.ToInt32(data.Count(@record => @record.RegisterDate <= currentQuarter.EndDate) * coefficient.Value);
+                    this.TotalPureElectric = Convert.ToInt32(data.Count(record => record.RegisterDate <= currentQuarter.EndDate) * coefficient.Value);
                     
-                    var current = data.Count(@record => currentQuarter.StartDate <= @record.RegisterDate && @record.RegisterDate <= currentQuarter.EndDate);
-                    var previous = data.Count(@record => previousQuarter.StartDate <= @record.RegisterDate && @record.RegisterDate <= previousQuarter.EndDate);
+                    var current = data.Count(record => currentQuarter.StartDate <= record.RegisterDate && record.RegisterDate <= currentQuarter.EndDate);
+                    var previous = data.Count(record => previousQuarter.StartDate <= record.RegisterDate && record.RegisterDate <= previousQuarter.EndDate);
 
                     this.PureElectricGrowth = Growth(current, previous) * 100;
                 }
@@ -41,10 +41,10 @@ namespace MivoRix.Web.BusinessLogic.Calculations
                 this.TotalPluginHybrid = Convert.ToInt32(data.Count * coefficient.Value);
                 if (calculateQuarter)
                 {
-                    this.TotalPluginHybrid = Convert.ToInt32(data.Count(@record => @record.RegisterDate <= currentQuarter.EndDate) * coefficient.Value);
+                    this.TotalPluginHybrid = Convert.ToInt32(data.Count(record => record.RegisterDate <= currentQuarter.EndDate) * coefficient.Value);
 
-                    var current = data.Count(@record => currentQuarter.StartDate <= @record.RegisterDate && @record.RegisterDate <= currentQuarter.EndDate);
-                    var previous = data.Count(@record => previousQuarter.StartDate <= @record.RegisterDate && @record.RegisterDate <= previousQuarter.EndDate);
+                    var current = data.Count(record => currentQuarter.StartDate <= record.RegisterDate && record.RegisterDate <= currentQuarter.EndDate);
+                    var previous = data.Count(record => previousQuarter.StartDate <= record.RegisterDate && record.RegisterDate <= previousQuarter.EndDate);
 
                     this.PluginHybridGrowth = Growth(current, previous) * 100;
                 }
@@ -55,10 +55,10 @@ namespace MivoRix.Web.BusinessLogic.Calculations
                 this.TotalRangeExtender = Convert.ToInt32(data.Count * coefficient.Value);
                 if (calculateQuarter)
                 {
-                    this.TotalRangeExtender = Convert.ToInt32(data.Count(@record => @record.RegisterDate <= currentQuarter.EndDate) * coefficient.Value);
+                    this.TotalRangeExtender = Convert.ToInt32(data.Count(record => record.RegisterDate <= currentQuarter.EndDate) * coefficient.Value);
 
-                    var current = data.Count(@record => currentQuarter.StartDate <= @record.RegisterDate && @record.RegisterDate <= currentQuarter.EndDate);
-                    var previous = data.Count(@record => previousQuarter.StartDate <= @record.RegisterDate && @record.RegisterDate <= previousQuarter.EndDate);
+                    var current = data.Count(record => currentQuarter.StartDate <= record.RegisterDate && record.RegisterDate <= currentQuarter.EndDate);
+                    var previous = data.Count(record => previousQuarter.StartDate <= record.RegisterDate && record.RegisterDate <= previousQuarter.EndDate);
 
                     this.RangeExtenderGrowth = Growth(current, previous) * 100;
                 }

@@ -130,8 +130,7 @@ namespace MivoRix.Web.BusinessLogic.Services
             report.RecommendedSpeedFastChargers = $"{Convert.ToInt32(recommendedNumberOfChargers - recommendedSpeedRapidChargers)} Fast 22kW AC chargers";
             report.ForecastProjectedRequirements = projectedRequirements;
 
-            var numberOfPeople = _repository.Set<SocioPopulation>().Where(x => driveTimeDistricts.Segment60.Contains(x.DistrictId)).Sum(x => x.People);
-            report.NumberOfPeople = numberOfPeople;
+            report.NumberOfPeople = _repository.Set<SocioPopulation>().Where(x => driveTimeDistricts.Segment60.Contains(x.DistrictId)).Sum(x => x.People);
             report.NumberOfHouseholds = socioEconomicScore.HourseholdsInLocalMarket;
             report.PluginEVDrivetime15Min = drivetime15MinElectricVehiclesNumbers.Total;
             report.PluginEVDrivetime30Min = drivetime30MinElectricVehiclesNumbers.Total;
@@ -492,14 +491,12 @@ namespace MivoRix.Web.BusinessLogic.Services
 
         private ElectricVehiclesNumbersDTO ReadAllElectricVehiclesNumbers(VehiclesDTO vehicles, QuarterDTO currentQuarter, QuarterDTO previousQuarter)
         {
-            var electricVehiclesNumbers = new ElectricVehiclesNumbersDTO(vehicles.All, currentQuarter, previousQuarter);
-            return electricVehiclesNumbers;
+            return new ElectricVehiclesNumbersDTO(vehicles.All, currentQuarter, previousQuarter);
         }
 
         private List<PremiumCarDTO> ReadPremiumCars(QuarterDTO currentQuarter, QuarterDTO previousQuarter)
         {
-            var premiumCars = this._repository.Query<PremiumCarDTO>("ReadPremiumCars 2, {0}, {1}, {2}, {3}", currentQuarter.StartDate, currentQuarter.EndDate, previousQuarter.StartDate, previousQuarter.EndDate).ToList();
-            return premiumCars;
+            return this._repository.Query<PremiumCarDTO>("ReadPremiumCars 2, {0}, {1}, {2}, {3}", currentQuarter.StartDate, currentQuarter.EndDate, previousQuarter.StartDate, previousQuarter.EndDate).ToList();
         }
 
         private List<MarketProjectionDTO> ReadYearlyMarketProjections(List<EVMarketProjection> marketProjections)

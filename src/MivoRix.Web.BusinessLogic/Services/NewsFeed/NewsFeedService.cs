@@ -42,8 +42,7 @@ namespace MivoRix.Web.BusinessLogic.Services.NewsFeed
 
                 if (httpResponseMessage.IsSuccessStatusCode)
                 {
-                    var response = JsonConvert.DeserializeObject<NewsFeedSearchDto>(httpResponseMessage.Content.ReadAsStringAsync().Result);
-                    return response;
+                    return JsonConvert.DeserializeObject<NewsFeedSearchDto>(httpResponseMessage.Content.ReadAsStringAsync().Result);
                 }
             }
             catch
